@@ -4,6 +4,7 @@ using EnterpriseServiceWrapper.Core;
 using FluentAssertions;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using NSubstitute;
+using ServiceExample;
 using ServiceExample.Contracts;
 
 namespace EnterpriseServiceWrapper.UnitTests
@@ -196,6 +197,52 @@ namespace EnterpriseServiceWrapper.UnitTests
             factoryAbortWasCalled.Should().BeTrue();
             // The result is unaffected by the cleanup failures and still equals the stubbed value.
             result.ShouldAllBeEquivalentTo(expected);
+        }
+
+        /// <summary>
+        /// Tests that <see cref="ServiceWrapper{T}.Call{TR}"/> reaches a live service at the supplied address.
+        /// </summary>
+        [TestMethod]
+        public void Call_ShouldReturnServiceAnswer_AtSuppliedAddress()
+        {
+            // Another port than the configured 8733, so the call only succeeds when the supplied
+            // address is kept.
+            var address = "http://localhost:8734/Design_Time_Addresses/ServiceExample/Service1/";
+            var host = new ServiceHost(typeof(Service1));
+            host.AddServiceEndpoint(typeof(IService1), new BasicHttpBinding(), address);
+            host.Open();
+            try
+            {
+                var target = new ServiceWrapper<IService1>(null, new EndpointAddress(address));
+                string result = target.Call(service1 => service1.GetData(7));
+
+                result.Should().Be(new Service1().GetData(7));
+            }
+            finally
+            {
+                host.Close();
+            }
+        }
+
+        /// <summary>
+        /// Tests that <see cref="ServiceWrapper{T}.Call{TR}"/> lets the caller's exception through and still closes.
+        /// </summary>
+        [TestMethod]
+        public void Call_ShouldRethrowAndClose_WhenFuncThrows()
+        {
+            var mockService = Substitute.For<IService1, IClientChannel>();
+            var mockFactory = Substitute.For<IChannelFactoryFacade<IService1>>();
+            mockFactory.CreateChannel().ReturnsForAnyArgs(mockService);
+            var mockProvider = Substitute.For<IChannelFactoryProvider<IService1>>();
+            mockProvider.CreateChannelFactory().Returns(mockFactory);
+
+            var target = new ServiceWrapper<IService1>(mockProvider);
+            var error = new InvalidOperationException("Caller Error.");
+            Action act = () => target.Call<string>(service1 => { throw error; });
+
+            act.ShouldThrow<InvalidOperationException>().Where(e => e == error);
+            ((IClientChannel)mockService).Received(1).Close();
+            mockFactory.Received(1).Close();
         }
     }
 }

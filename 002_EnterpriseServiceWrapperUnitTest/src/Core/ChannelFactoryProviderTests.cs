@@ -94,5 +94,19 @@ namespace EnterpriseServiceWrapper.UnitTests.Core
             var factory = cf.CreateChannelFactory();
             factory.Should().NotBeNull();
         }
+
+        /// <summary>
+        /// Tests that the Constructor names the missing value when no endpoint is configured for the contract.
+        /// </summary>
+        [TestMethod]
+        public void ChannelFactoryProvider_Constructor_ShouldThrow_WhenNotConfigured()
+        {
+            // No configured endpoint has IDisposable as its contract.
+            Action noName = () => new ChannelFactoryProvider<IDisposable>();
+            Action noAddress = () => new ChannelFactoryProvider<IDisposable>("BasicHttpBinding_IService1");
+
+            noName.ShouldThrow<ArgumentNullException>().Where(e => e.ParamName == "endpointConfigurationName");
+            noAddress.ShouldThrow<ArgumentNullException>().Where(e => e.ParamName == "endpointAddress");
+        }
     }
 }
