@@ -22,7 +22,7 @@ namespace EnterpriseServiceWrapper.Core
             // overwritten by it.
             if (string.IsNullOrWhiteSpace(endpointConfigurationName) || endpointAddress == null)
             {
-                var channelEndpoint = GetChannelEndpoint();
+                var channelEndpoint = GetChannelEndpoint(endpointConfigurationName);
                 if (channelEndpoint != null)
                 {
                     if (string.IsNullOrWhiteSpace(endpointConfigurationName))
@@ -56,17 +56,17 @@ namespace EnterpriseServiceWrapper.Core
         }
 
         /// <summary>
-        /// Returns the first client endpoint whose contract equals the type's full name, or null
-        /// when none matches.
+        /// Returns the first client endpoint whose contract equals the type's full name, and whose
+        /// name equals the given one when a name is given, or null when none matches.
         /// </summary>
-        public ChannelEndpointElement GetChannelEndpoint()
+        public ChannelEndpointElement GetChannelEndpoint(string endpointConfigurationName = null)
         {
             var clientSection = ConfigurationManager.GetSection("system.serviceModel/client") as ClientSection;
             var channelEndpoints = clientSection.Endpoints.Cast<ChannelEndpointElement>();
 
             // Comparison is exact and case-sensitive, so a contract given without its namespace
             // never matches.
-            var channelEndpoint = channelEndpoints.FirstOrDefault(c => c.Contract.Equals(typeof(T).FullName));
+            var channelEndpoint = channelEndpoints.FirstOrDefault(c => c.Contract.Equals(typeof(T).FullName) && (string.IsNullOrWhiteSpace(endpointConfigurationName) || c.Name == endpointConfigurationName));
 
             return channelEndpoint;
         }

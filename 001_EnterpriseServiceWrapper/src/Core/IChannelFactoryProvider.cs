@@ -10,6 +10,6 @@ namespace EnterpriseServiceWrapper.Core
     {
         IChannelFactoryFacade<T> CreateChannelFactory();
 
-        ChannelEndpointElement GetChannelEndpoint();
+        ChannelEndpointElement GetChannelEndpoint(string endpointConfigurationName = null);
     }
 }

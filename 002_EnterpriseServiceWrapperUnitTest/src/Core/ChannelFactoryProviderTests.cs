@@ -46,6 +46,10 @@ namespace EnterpriseServiceWrapper.UnitTests.Core
 
             act.ShouldNotThrow<ArgumentNullException>();
             cf.Should().NotBeNull();
+
+            // With two endpoints for the contract, the address comes from the named one, not the first.
+            var factory = (ChannelFactoryFacade<IService1>)new ChannelFactoryProvider<IService1>("BasicHttpBinding_IService1_Second").CreateChannelFactory();
+            factory.Endpoint.Address.Uri.ShouldBeEquivalentTo(new Uri("http://localhost:8735/Design_Time_Addresses/ServiceExample/Service1/"));
         }
 
         /// <summary>
