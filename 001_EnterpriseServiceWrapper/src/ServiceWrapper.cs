@@ -35,16 +35,20 @@ namespace EnterpriseServiceWrapper
         {
             // A new factory is built per call, so no channel state carries over between calls.
             var factory = _channelFactoryProvider.CreateChannelFactory();
-            var client = factory.CreateChannel();
+            var client = default(TService);
             try
             {
+                client = factory.CreateChannel();
                 return func.Invoke(client);
             }
             finally
             {
-                // The client is closed before the factory; the cast assumes every created channel
-                // also implements IClientChannel.
-                CloseAbortClient((IClientChannel)client);
+                // The client, when one was created, is closed before the factory; the cast assumes
+                // every created channel also implements IClientChannel.
+                if (client != null)
+                {
+                    CloseAbortClient((IClientChannel)client);
+                }
                 CloseAbortFactory(factory);
             }
         }
