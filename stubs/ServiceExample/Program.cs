@@ -1,5 +1,5 @@
 // Stand-in for the example service, a server outside this repo: hosts Service1 at the address
-// that 003_ExampleUsage configures, until the process is stopped.
+// that ExampleUsage configures, until the process is stopped.
 using System;
 using System.ServiceModel;
 using System.Threading;
