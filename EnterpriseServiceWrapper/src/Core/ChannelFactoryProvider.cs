@@ -66,9 +66,7 @@ namespace EnterpriseServiceWrapper.Core
 
             // Comparison is exact and case-sensitive, so a contract given without its namespace
             // never matches.
-            var channelEndpoint = channelEndpoints.FirstOrDefault(c => c.Contract.Equals(typeof(T).FullName) && (string.IsNullOrWhiteSpace(endpointConfigurationName) || c.Name == endpointConfigurationName));
-
-            return channelEndpoint;
+            return channelEndpoints.FirstOrDefault(c => c.Contract.Equals(typeof(T).FullName) && (string.IsNullOrWhiteSpace(endpointConfigurationName) || c.Name == endpointConfigurationName));
         }
 
         public virtual IChannelFactoryFacade<T> CreateChannelFactory()
